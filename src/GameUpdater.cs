@@ -29,11 +29,11 @@ public class GameUpdater : MonoBehaviour
     private bool downloadInProgress;
     private bool gameReady;
 
-    private string baseUrl = "https://game-files.example/"; //URL du serveur contenant les versions du jeu, les ficheirs du jeu et de leur manifest
+    public string baseUrl = "https://game-files.example/"; //URL du serveur contenant les versions du jeu, les ficheirs du jeu et de leur manifest
     private string serverVersionUrl = "https://game-files.example/GameFiles/gameversion.txt";
-    private string serverGameFiles = "https://game-files.example/GameFiles/"; //Version du manifest du jeu, ainsi que les fichiers de celui ci
-    private string serverHost = "game-files.example";
-    private int serverPort = 7777;
+    public string serverGameFiles = "https://game-files.example/GameFiles/"; //Version du manifest du jeu, ainsi que les fichiers de celui ci
+    public string serverHost = "game-files.example";
+    public int serverPort = 7777;
     private readonly string gameName = "Kairos_Online";
 
     private string localGameFolderPath; //Chemin de l'installation locale du jeu 
@@ -100,6 +100,10 @@ public class GameUpdater : MonoBehaviour
         {
             var launcherUpdater = GetComponent<LauncherUpdaterWindows>();
             launcherUpdater.CheckUpdates();
+        }
+        if (oS == OS.Linux)
+        {
+            LaunchGameUpdater(); // Pas de launcher Linux à vérifier
         }
 
 
@@ -387,6 +391,7 @@ public class GameUpdater : MonoBehaviour
     IEnumerator StartUpdateCoroutine()
     {
         yield return DownloadFiles(filesToUpdate);
+        if (downloadInProgress) yield break; // Erreur de téléchargement : on garde le message
         yield return SetExecutablePermission();
         gameReady = true;
         updateCoroutine = null; // libérer la coroutine
