@@ -23,7 +23,7 @@ public class GameUpdater : MonoBehaviour
     public TMP_Text folderStatusField;
 
     private bool fichiersAccessibles; //Sont-ce que le serveur contenant les fichiers du jeux est accessibles
-    public bool serverOnline; //Est-ce que le serveur serveur est en ligne?
+    public volatile bool serverOnline; //Est-ce que le serveur serveur est en ligne?
     private bool updatesChecked; //Est-ce que les mises à jour ont été vérifiées?
     private bool downloadRequired; //Est-ce que l'utilisateur a besoin de télécharger des fichiers
     private bool downloadInProgress;
@@ -119,6 +119,7 @@ public class GameUpdater : MonoBehaviour
 
         if (oS == OS.Windows)
         {
+            updateLauncherButton.gameObject.SetActive(false); // Un seul suivi des serveurs
             LaunchGameUpdater();
         }
     }
@@ -255,6 +256,7 @@ public class GameUpdater : MonoBehaviour
             statusText.text = "Aucune mise à jour nécessaire!";
             Debug.Log("Aucune mise à jour nécessaire !");
         }
+        updatesChecked = true; // Seulement si le manifeste a été récupéré
     }
 
 
@@ -391,7 +393,12 @@ public class GameUpdater : MonoBehaviour
     IEnumerator StartUpdateCoroutine()
     {
         yield return DownloadFiles(filesToUpdate);
-        if (downloadInProgress) yield break; // Erreur de téléchargement : on garde le message
+        if (downloadInProgress) // Erreur de téléchargement : on garde le message et on permet de réessayer
+        {
+            downloadInProgress = false;
+            updateCoroutine = null;
+            yield break;
+        }
         yield return SetExecutablePermission();
         gameReady = true;
         updateCoroutine = null; // libérer la coroutine
@@ -511,6 +518,7 @@ public class GameUpdater : MonoBehaviour
         string url = baseUrl;
         while (true)
         {
+            serverOnline = false; // Réinitialisé avant chaque vérification
             using (UnityWebRequest request = UnityWebRequest.Get(url))
             {
                 yield return request.SendWebRequest();
@@ -521,7 +529,6 @@ public class GameUpdater : MonoBehaviour
                     if (!updatesChecked)
                     {
                         yield return CheckForUpdates();
-                        updatesChecked = true;
                     }
                     yield return CheckServerStatus();
                 }
@@ -574,7 +581,7 @@ public class GameUpdater : MonoBehaviour
 
             if (e.Message.Contains("Cannot access a disposed object"))
             {
-                serverOnline = true;
+                serverOnline = false; // Fermé sans réponse : le serveur n'a pas répondu
             }
             else
             {

@@ -27,7 +27,7 @@ public class LauncherUpdaterMacOS : MonoBehaviour
     {
         gameUpdaterScript = GetComponent<GameUpdater>();
 
-        baseKairosLauncherApp = Path.Combine(Application.dataPath, "../Kairos_Launcher_MacOS.app");
+        baseKairosLauncherApp = Path.Combine(Application.dataPath, "../../Kairos_Launcher_MacOS.app");
         baseKairosLauncherApp = Path.GetFullPath(baseKairosLauncherApp);
 
         tempUpdateFolder = Path.Combine(Application.persistentDataPath, "LauncherUpdate");
@@ -92,6 +92,9 @@ public class LauncherUpdaterMacOS : MonoBehaviour
             if (request.result != UnityWebRequest.Result.Success)
             {
                 gameUpdaterScript.statusText.text = "Erreur téléchargement : " + request.error;
+                startUpdate = false; // On permet de réessayer
+                gameUpdaterScript.updateLauncherButton.gameObject.SetActive(true);
+                StartCoroutine(DownloadAndUpdateLauncher(url));
                 yield break;
             }
         }

@@ -37,6 +37,7 @@ public class LauncherTests
         Assert.True(updater.updateLauncherButton.gameObject.activeSelf);
         Assert.Null(updater.folderStatusField.text);
         updater.UpdateLauncherButton();
+        Assert.False(updater.updateLauncherButton.gameObject.activeSelf); // a second click would start a second watch
         Assert.True(loop.RunUntil(() => updater.folderStatusField.text == "En ligne"));
 
         (updater, loop, _) = Scene("Windows", "http://127.0.0.1:1/");
@@ -48,13 +49,15 @@ public class LauncherTests
     {
         string served = Directory.CreateTempSubdirectory("kairos-served").FullName;
         Directory.CreateDirectory(Path.Combine(served, "Launchers"));
-        File.Copy(Path.Combine(GameFiles, "Launchers", "Kairos_Launcher_MacOS.zip"), Path.Combine(served, "Launchers", "new.zip"));
         using var server = new FileServer(served);
         File.WriteAllText(Path.Combine(served, "Launchers", "launcher_version.json"), $"{{\"version\": \"2.0\", \"url_mac\": \"{server.Url}Launchers/new.zip\"}}");
 
-        var (updater, loop, _) = Scene("MacOSX", server.Url);
+        var (updater, loop, root) = Scene("MacOSX", server.Url);
         Assert.True(loop.RunUntil(() => updater.statusText.text == "Nouvelle version du launcher disponible !"));
-        Assert.True(updater.updateLauncherButton.gameObject.activeSelf);
+        updater.UpdateLauncherButton();
+        Assert.True(loop.RunUntil(() => updater.statusText.text == "Erreur téléchargement : HTTP/1.1 404 Not Found"));
+        Assert.True(updater.updateLauncherButton.gameObject.activeSelf); // retry once the zip is served
+        File.Copy(Path.Combine(GameFiles, "Launchers", "Kairos_Launcher_MacOS.zip"), Path.Combine(served, "Launchers", "new.zip"));
         updater.UpdateLauncherButton();
         Assert.False(loop.RunUntil(() => false)); // runs until Application.Quit
         Assert.Equal("Exécutable lancé", updater.statusText.text);
@@ -62,7 +65,7 @@ public class LauncherTests
         string update = Path.Combine(Application.persistentDataPath, "LauncherUpdate");
         var launcher = Path.Combine(update, "Kairos_Launcher_MacOS.app", "Contents", "MacOS", "Kairos_Launcher");
         Assert.True(File.GetUnixFileMode(launcher).HasFlag(UnixFileMode.UserExecute));
-        Assert.Contains("mv '" + Path.Combine(update, "Kairos_Launcher_MacOS.app") + "'", File.ReadAllText(Path.Combine(update, "updateLauncher.sh")));
+        Assert.Contains($"mv '{update}/Kairos_Launcher_MacOS.app' '{root}/Kairos_Launcher_MacOS.app'", File.ReadAllText(Path.Combine(update, "updateLauncher.sh")));
     }
 
     [Fact]
@@ -93,12 +96,22 @@ public class LauncherTests
         Assert.True(Application.quitCalled);
         Assert.True(GameStarted(Path.Combine(local, "Kairos_Online_Linux")));
 
-        // Tout est à jour, mais le serveur de jeu ne répond pas
+        // Tout est à jour, mais le serveur de jeu reçoit le ping sans répondre
+        using var silent = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
         (updater, loop, _) = Scene("Linux", server.Url, root);
-        updater.serverPort = 1;
+        updater.serverPort = ((System.Net.IPEndPoint)silent.Client.LocalEndPoint).Port;
         Assert.True(loop.RunUntil(() => updater.statusText.text == "Aucune mise à jour nécessaire!"));
         loop.RunUntil(() => false, 3);
+        Assert.False(updater.serverOnline);
         Assert.Equal(("Hors ligne", Color.red), (updater.serverStatusField.text, updater.serverStatusField.color));
+        Assert.False(updater.launchButton.gameObject.activeSelf);
+
+        // Le serveur de jeu répond, puis le serveur de fichiers tombe
+        updater.serverPort = gameServer.Port;
+        Assert.True(loop.RunUntil(() => updater.launchButton.gameObject.activeSelf));
+        server.Dispose();
+        Assert.True(loop.RunUntil(() => updater.folderStatusField.text == "Hors ligne"));
+        Assert.Equal("Hors ligne", updater.serverStatusField.text);
         Assert.False(updater.launchButton.gameObject.activeSelf);
     }
 
@@ -120,13 +133,18 @@ public class LauncherTests
         Assert.True(loop.RunUntil(() => errors.ToString().Contains("Erreur de récupération du manifeste.")));
         Console.SetError(stderr);
 
-        Directory.CreateDirectory(Path.Combine(served, "GameFiles"));
-        File.WriteAllText(Path.Combine(served, "GameFiles", "manifest_Linux.json"), "{\"Kairos_Online_Linux/absent.txt\": \"00\"}");
-        (updater, loop, _) = Scene("Linux", server.Url);
+        // Le manifeste arrive au tour suivant ; le jeu manque d'abord, puis on réessaie
+        string exe = Path.Combine(served, "GameFiles", "Kairos_Online_Linux", "Kairos_Online_Linux", "Kairos_Online.x86_64");
+        Directory.CreateDirectory(Path.GetDirectoryName(exe));
+        File.WriteAllText(Path.Combine(served, "GameFiles", "manifest_Linux.json"), "{\"Kairos_Online_Linux/Kairos_Online.x86_64\": \"00\"}");
         Assert.True(loop.RunUntil(() => updater.statusText.text == "Mettre à jour les 1 fichiers de jeu"));
         updater.StartUpdate();
         loop.RunUntil(() => false, 1);
-        Assert.Equal("Erreur téléchargement : absent.txt", updater.statusText.text);
+        Assert.Equal("Erreur téléchargement : Kairos_Online.x86_64", updater.statusText.text);
+        File.WriteAllText(exe, "");
+        Assert.True(loop.RunUntil(() => updater.updateGameButton.gameObject.activeSelf));
+        updater.StartUpdate();
+        Assert.True(loop.RunUntil(() => updater.statusText.text == "Configuration des autorisations terminée"));
     }
 
     [Fact]

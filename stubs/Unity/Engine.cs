@@ -156,9 +156,12 @@ namespace UnityEngine
             set => persistent = value;
         }
 
+        // As Unity lays it out: <player>_Data beside the player, <bundle>/Contents on macOS (the bundle as the MacOS build names it)
         public static string dataPath
         {
-            get => data ?? System.IO.Path.Combine(AppContext.BaseDirectory, productName + "_Data");
+            get => data ?? (SystemInfo.operatingSystemFamily == OperatingSystemFamily.MacOSX
+                ? System.IO.Path.Combine(AppContext.BaseDirectory, "Kairos_Launcher_MacOS.app", "Contents")
+                : System.IO.Path.Combine(AppContext.BaseDirectory, productName + "_Data"));
             set => data = value;
         }
 
