@@ -54,6 +54,7 @@ public class LauncherTests
 
         var (updater, loop, root) = Scene("MacOSX", server.Url);
         Assert.True(loop.RunUntil(() => updater.statusText.text == "Nouvelle version du launcher disponible !"));
+        Assert.True(updater.updateLauncherButton.gameObject.activeSelf);
         updater.UpdateLauncherButton();
         Assert.True(loop.RunUntil(() => updater.statusText.text == "Erreur téléchargement : HTTP/1.1 404 Not Found"));
         Assert.True(updater.updateLauncherButton.gameObject.activeSelf); // retry once the zip is served
