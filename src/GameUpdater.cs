@@ -570,8 +570,7 @@ public class GameUpdater : MonoBehaviour
     {
         try
         {
-            byte[] receiveBytes = ((UdpClient)result.AsyncState).EndReceive(result, ref remoteEndPoint);
-            string returnData = System.Text.Encoding.ASCII.GetString(receiveBytes);
+            ((UdpClient)result.AsyncState).EndReceive(result, ref remoteEndPoint);
 
             serverOnline = true;
 
