@@ -575,19 +575,9 @@ public class GameUpdater : MonoBehaviour
             serverOnline = true;
 
         }
-        catch (System.Exception e)
+        catch (System.Exception)
         {
-
-            if (e.Message.Contains("Cannot access a disposed object"))
-            {
-                serverOnline = false; // Fermé sans réponse : le serveur n'a pas répondu
-            }
-            else
-            {
-                serverOnline = false;
-            }
-
-
+            serverOnline = false; // Fermé sans réponse ou erreur : le serveur n'a pas répondu
         }
     }
 
